@@ -139,7 +139,8 @@ namespace WebPage.Tests
 			Assert.Throws<FormatException>(() => mail.Send("not an address",to
 				,"Hello","<p>Hello</p>",new ArrayList()));
 			Assert.Throws<FileNotFoundException>(() => mail.Send("dodo@example.com",to
-				,"Hello","<p>Hello</p>",new ArrayList() {Path.Combine(Path.GetTempPath(),"no-such-attachment.txt")}));
+				,"Hello","<p>Hello</p>"
+				,new ArrayList() {Path.Combine(Path.GetTempPath(),"no-such-attachment.txt")}));
 
 			InitFile bad_port = Init();
 			bad_port.Add("Port","abc");
