@@ -23,11 +23,6 @@ namespace Library
 		{
 			int bar = the_key.LastIndexOf('|');
 
-			if (bar < 0)
-			{
-				throw new ArgumentException("Resource key has no '|': " + the_key);
-			}
-
 			string the_file = the_key.Substring(0,bar);
 			string the_name = the_key.Substring(bar + 1);
 
