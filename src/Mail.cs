@@ -603,6 +603,10 @@ namespace WebPage
 			m.IsBodyHtml   = true;
 			m.Body         = the_body;
 
+			// Disposing the client closes its connection, and disposing the message closes the
+			// files of its attachments, whether or not the send succeeds.
+			using (client)
+			using (m)
 			{
 				int i;
 				int size;

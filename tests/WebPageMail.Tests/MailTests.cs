@@ -4,6 +4,7 @@ namespace WebPage.Tests
 	using System.IO;
 	using System.Collections;
 	using System.Net.Mail;
+	using System.Net.NetworkInformation;
 	using System.Resources;
 	using Library;
 	using netDumbster.smtp;
@@ -105,6 +106,8 @@ namespace WebPage.Tests
 			Assert.Equal("Hello",m.Subject);
 			Assert.Equal(2,m.MessageParts.Length);
 			Assert.Contains(Path.GetFileName(the_file),m.MessageParts[1].HeaderData);
+			// The attachment's file is closed once Send returns.
+			File.Open(the_file,FileMode.Open,FileAccess.ReadWrite,FileShare.None).Dispose();
 			File.Delete(the_file);
 		}
 
@@ -127,6 +130,10 @@ namespace WebPage.Tests
 			Assert.Equal("mickey@example.com",Assert.Single(m.BccAddresses).Address);
 			Assert.Contains("goofy@example.com",m.Headers["Cc"]);
 			Assert.DoesNotContain("mickey@example.com",m.Data);
+			// The client's connection is closed once Send returns.
+			Assert.DoesNotContain(IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections()
+				,c => c.RemoteEndPoint.Port == server.Configuration.Port
+					&& c.State == TcpState.Established);
 		}
 
 		[Fact]
@@ -149,8 +156,11 @@ namespace WebPage.Tests
 
 			InitFile ssl = Init();
 			ssl.Add("EnableSSL","true");
+			string the_file = Path.GetTempFileName();
 			Assert.Throws<SmtpException>(() => mail.Send("dodo@example.com",to,none,none
-				,"Hello","<p>Hello</p>",new ArrayList(),ssl));
+				,"Hello","<p>Hello</p>",new ArrayList() {the_file},ssl));
+			File.Open(the_file,FileMode.Open,FileAccess.ReadWrite,FileShare.None).Dispose();
+			File.Delete(the_file);
 
 			Assert.Equal(0,server.ReceivedEmailCount);
 		}
