@@ -5,6 +5,7 @@ namespace WebPage
 	using System.Net;
 	using System.Net.Mail;
 	using System.Collections;
+	using System.Linq;
 	using Library;
 
 	/// <summary>
@@ -679,8 +680,10 @@ namespace WebPage
 			string result = the_text;
 
 			// Each name in this list must also be readable through GetString, since it is used as
-			// the lookup key below.
-			string[] keys = the_data.ListValue();
+			// the lookup key below. Longer names come first, and names of the same length keep
+			// the order ListValue returns them in.
+			string[] keys = the_data.ListValue()
+				.OrderByDescending(the_key => the_key.Length).ToArray();
 
 			int size;
 			int i;
@@ -689,11 +692,10 @@ namespace WebPage
 			for (size=keys.Length,i=0; i<size; i++)
 			{
 				key = keys[i];
-				// Every "$" plus key is replaced with that key's value, in the order ListValue
-				// returns the keys. String.Replace is ordinal and case-sensitive and replaces all
-				// occurrences. For example, key BirdTown with value "Melom City" turns "$BirdTown,
-				// $BirdState" into "Melom City, $BirdState" before BirdState is handled. A "$name"
-				// with no matching key is left as written.
+				// Every "$" plus key is replaced with that key's value, longest key first, so that
+				// with keys Bird and BirdTown, "$BirdTown" is not taken for "$Bird" then "Town".
+				// String.Replace is ordinal and case-sensitive and replaces all occurrences. A
+				// "$name" with no matching key is left as written.
 				result = result.Replace
 					("$" + key,the_data.GetString(key));
 			}
