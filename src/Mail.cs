@@ -388,10 +388,9 @@ namespace WebPage
 
 				try
 				{
-					string S = RName + "|SmtpClient.Init";
 					// The loaded resource text is parsed as init lines of a name and a value, such
 					// as "Host smtp.example.com".
-					init_file.FileText(rload.LoadString(S));
+					init_file.FileText(rload.LoadString(RName + "|SmtpClient.Init"));
 				}
 				catch
 				{
